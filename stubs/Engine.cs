@@ -251,9 +251,9 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                     if (colliders[i].Touches(colliders[j]))
                         now.Add((colliders[i], colliders[j]));
-            foreach ((Collider2D a, Collider2D b) in touching.Except(now).ToList())
+            foreach ((Collider2D a, Collider2D b) in touching.Except(now))
                 Trigger("OnTriggerExit2D", a, b);
-            foreach ((Collider2D a, Collider2D b) in now.Except(touching).ToList())
+            foreach ((Collider2D a, Collider2D b) in now.Except(touching))
                 Trigger("OnTriggerEnter2D", a, b);
             touching = now;
         }
