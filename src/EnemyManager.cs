@@ -27,9 +27,9 @@ public class EnemyManager : MonoBehaviour
 
     private void Start()
     {
-        // RandomSpawnPoints needs at least eyeAmount points to pick distinct ones; with fewer, no
-        // enemies are spawned at all.
-        if (eyeSpawnPoints.Count < eyeAmount)
+        // RandomSpawnPoints needs at least eyeAmount points that are set to pick distinct ones; with
+        // fewer, no enemies are spawned at all.
+        if (eyeSpawnPoints.FindAll(point => point != null).Count < eyeAmount)
         {
             Debug.Log("Not enough eye spawn locations.");
             return;
@@ -89,7 +89,7 @@ public class EnemyManager : MonoBehaviour
             int r = Random.Range(0, eyeSpawnPoints.Count);
 
             // Redraws until an unused point is found; a null entry is never added, so a null point
-            // drawn again and again keeps this loop running.
+            // is drawn again too.
             do
             {
                 if (!spawns.Contains(eyeSpawnPoints[r])) 
@@ -101,6 +101,7 @@ public class EnemyManager : MonoBehaviour
                     else
                     {
                         Debug.Log("eyeSpawnPoints somehow empty");
+                        r = Random.Range(0, eyeSpawnPoints.Count);
                     }
                 }
                 else
@@ -134,8 +135,9 @@ public class EnemyManager : MonoBehaviour
     public void enableEyeEnemies()
     {
         // Enemies are only moved to new spawn points after a fade-out has finished; if the player
-        // leaves mid-fade they fade back in where they are.
-        if (eyesDisabled)
+        // leaves mid-fade they fade back in where they are. With no enemies spawned there is
+        // nothing to move.
+        if (eyesDisabled && eyeEnemies.Count > 0)
         {
             List<Transform> spawns = RandomSpawnPoints();
             int i = 0;
@@ -143,8 +145,7 @@ public class EnemyManager : MonoBehaviour
             foreach (EyeEnemyAnimation eye in eyeEnemies)
             {
                 eye.ControlFade(false);
-                // Assumes spawns holds at least as many entries as eyeEnemies, which Start
-                // guarantees for the count but not after a failed spawn.
+                // Enemies exist only when Start found enough points, so spawns holds one for each.
                 eye.transform.parent.position = spawns[i].transform.position;
                 i++;
             }

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using Pathfinding;
 using UnityEngine;
 using Xunit;
@@ -23,6 +26,12 @@ public class JobTests
         for (int i = 0; i < frames; i++)
             Engine.Frame(keys);
     }
+
+    /// <summary>Fails, rather than hangs, when the frames never end.</summary>
+    static void RunWithin(int frames, params KeyCode[] keys) =>
+        Assert.True(Task.Run(() => Run(frames, keys)).Wait(TimeSpan.FromSeconds(10)), "The frames never ended");
+
+    List<Transform> SpawnList => (List<Transform>)typeof(EnemyManager).GetField("eyeSpawnPoints", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(scene.enemyManager);
 
     static GameObject[] Enemies() => GameObject.FindGameObjectsWithTag("Enemy");
 
@@ -130,10 +139,13 @@ public class JobTests
         Assert.True(scene.quit);
     }
 
-    [Fact]
-    public void EnemiesSpawnAtDistinctPointsAndChaseThePlayer()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(100)]
+    public void EnemiesSpawnAtDistinctPointsAndChaseThePlayer(int emptyEntries)
     {
-        Run(1);
+        SpawnList.InsertRange(0, new Transform[emptyEntries]);
+        RunWithin(1);
         GameObject[] enemies = Enemies();
         Assert.Equal(2, enemies.Length);
         Assert.Equal(2, enemies.Select(e => (Vector2)e.transform.position).Intersect(spawnPoints).Count());
@@ -142,13 +154,18 @@ public class JobTests
         Assert.All(enemies, e => Assert.Equal(Distance(spawnPoints[0], default) - 1, Distance(e.transform.position, PlayerPosition), 3));
     }
 
-    [Fact]
-    public void TooFewSpawnPointsSpawnNone()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(2)]
+    public void TooFewSpawnPointsSpawnNone(int emptyEntries)
     {
         GameScene.Set(scene.enemyManager, "eyeAmount", 4);
-        Run(1);
+        SpawnList.InsertRange(0, new Transform[emptyEntries]);
+        RunWithin(1);
         Assert.Contains("Not enough eye spawn locations.", log.ToString());
         Assert.Empty(Enemies());
+        RunWithin(35, KeyCode.RightArrow);
+        Assert.False(PlayerInteraction.playerInteractInstance.isSafe);
     }
 
     [Fact]
